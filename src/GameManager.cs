@@ -229,8 +229,8 @@ public class GameManager : MonoBehaviour
     {
         // The saved data is set up before the UI below reads coin and score values from it.
         SaveLoadManager.ClearBestMatchData();
-        SaveLoadManager.CheckAllTimeBestMatchData();
         SaveLoadManager.GetPlayerInfo();
+        SaveLoadManager.CheckAllTimeBestMatchData();
         worldSize = GameController.instance.worldSize;
         deviceAspectRatio = GameController.instance.deviceAspectRatio;
         // Screens with an aspect ratio below 1.5 use the HD ring prefab and half-size rings.
@@ -517,7 +517,7 @@ public class GameManager : MonoBehaviour
     // Method: CreateGridCells()
     // Called by: GameManager.SetupBoard() and GameManager.SetupTutorialBoard()
     // Purpose: To setup the grid cells that will house the ring objects
-    void CreateGridCells()
+    public void CreateGridCells()
     {
         Vector3 originPosition = new Vector3(-2.2f, -2.2f, 0);
         for (int i = 0; i < gridHeigth; i++)

@@ -118,7 +118,7 @@ public class GiftController : MonoBehaviour
             {
                 giftImage.enabled = false;
 
-				if (GameController.instance.gameMode == GameMode.Match)
+				if (GameController.instance.gameMode == GameMode.Classic)
 				{
 					WriteTempMatchInformation();
 				}

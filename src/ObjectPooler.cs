@@ -70,16 +70,16 @@ public class ObjectPooler : MonoBehaviour {
             }
         }
 
-        // Grows by one piece when all are in use. Aspect ratios below 1.5 use the standard prefab
-        // and others use the HD one. Returns null when growing is turned off.
+        // Grows by one piece when all are in use. Aspect ratios below 1.5 use the HD prefab
+        // and others use the standard one. Returns null when growing is turned off.
         if (shouldExpand)
         {
             GameObject tempObject;
 
             if (GameController.instance.deviceAspectRatio < (1.5))
-                tempObject = objectToPool;
-            else
                 tempObject = objectToPool_HD;
+            else
+                tempObject = objectToPool;
 
             PoolObject po = new PoolObject ();
             GameObject temp = Instantiate(tempObject, Vector3.zero, Quaternion.identity) as GameObject;

@@ -1,0 +1,17 @@
+using UnityEngine;
+using TMPro;
+
+public class UIDisplayController : MonoBehaviour
+{
+    public TextMeshPro coinCountText;
+
+    void Start()
+    {
+        UpdateCoinCountText();
+    }
+
+    public void UpdateCoinCountText()
+    {
+        coinCountText.text = GameManager.instance.totalCoinCount.ToString();
+    }
+}
