@@ -323,6 +323,7 @@ public class GameManager : MonoBehaviour
             else if (brushIsUsed)
             {
                 brushIsUsed = false;
+                scoreBeforeMatch = score;
                 CheckMatch(paintedRingObject);
                 lookingForMatches = true;
                 StartCoroutine(ExplodeMatches());
@@ -1201,20 +1202,17 @@ public class GameManager : MonoBehaviour
                 SaveLoadManager.SaveAllTimeBestMatchSetup();
                 SaveLoadManager.SaveBestMatchSetup();
             }
-            else if (chainLength == allTimeBestMatchCount)
+            else if (chainLength == allTimeBestMatchCount && score - scoreBeforeMatch > allTimeBestMatchChainScore)
             {
-                if (score - scoreBeforeMatch > allTimeBestMatchChainScore)
-                {
-                    allTimeBestMatchCount = chainLength;
-                    allTimeBestMatchChainScore = score - scoreBeforeMatch;
-                    bestMatchCount = allTimeBestMatchCount;
-                    bestMatchChainScore = allTimeBestMatchChainScore;
-                    bestMatchSetup.matchChainScore = allTimeBestMatchChainScore;
-                    WriteBestMatchSetup();
-                    SaveLoadManager.SetPlayerInfo();
-                    SaveLoadManager.SaveAllTimeBestMatchSetup();
-                    SaveLoadManager.SaveBestMatchSetup();
-                }
+                allTimeBestMatchCount = chainLength;
+                allTimeBestMatchChainScore = score - scoreBeforeMatch;
+                bestMatchCount = allTimeBestMatchCount;
+                bestMatchChainScore = allTimeBestMatchChainScore;
+                bestMatchSetup.matchChainScore = allTimeBestMatchChainScore;
+                WriteBestMatchSetup();
+                SaveLoadManager.SetPlayerInfo();
+                SaveLoadManager.SaveAllTimeBestMatchSetup();
+                SaveLoadManager.SaveBestMatchSetup();
             }
             else if (chainLength > bestMatchCount)
             {
