@@ -154,6 +154,7 @@ public static class Session
         s.Append("\nscore: ").Append(gm.scoreText.text).Append("  best: ").Append(gm.maximumScoreText.text);
         s.Append("  coins: ").Append(gm.coinCountText.text).Append("  trash: ").Append(gm.trashPriceText.text);
         s.Append("  gift: ").Append(gm.circularProgressBar.fill.localScale.x.ToString("0.00", CultureInfo.InvariantCulture));
+        if (gm.giftBoxController.giftBoxOnImage.activeSelf) s.Append(" (ready)");
         GiftController gift = gm.giftBoxController.GetComponentInChildren<GiftController>(true);
         if (gift != null) s.Append(" (").Append(gift.name.Replace("(Clone)", "")).Append(gift.gameObject.activeSelf ? ")" : ", hidden)");
         if (gm.grids2D == null || gm.grids2D[0, 0] == null) s.Append("\nboard: none");

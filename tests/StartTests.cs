@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,7 +35,7 @@ public class StartTests
     }
 
     [Fact]
-    public void TutorialFirstMoveMatchesRowOne()
+    public void TutorialGuidesAMatchThenAChainThenFreesAndSavesTheBoard()
     {
         Harness.Start();
         Session.Run("press PlayClassic");
@@ -46,5 +47,15 @@ public class StartTests
         string show = Session.Run("show");
         Assert.Contains("score: 18", show);
         Assert.Contains("\n1 .    .    .    .    .\n", show);
+        Assert.False(gm.grids2D[0, 0].collider.enabled);
+        Session.Run("drag next 0 4");
+        // Row 4 matches, its inner circles make three orange rings for round 2, then the bonus.
+        Assert.Equal(18 + 3 + 15 + 30 + 25, gm.score);
+        Assert.True(GameController.instance.tutorialCompleted);
+        Assert.Equal(1, PlayerPrefs.GetInt("tutorialCompleted"));
+        Assert.True(File.Exists(Path.Combine(Harness.Data, "game.sav")));
+        for (int x = 0; x < 5; x++)
+            for (int y = 0; y < 5; y++) Assert.Equal(gm.ringsOnBoard2D[x, y] == null, gm.grids2D[x, y].collider.enabled);
+        Assert.True(gm.trashController.GetComponent<CircleCollider2D>().enabled);
     }
 }
