@@ -49,7 +49,7 @@ public class StartTests
         Assert.Contains("\n1 .    .    .    .    .\n", show);
         Assert.False(gm.grids2D[0, 0].collider.enabled);
         Session.Run("drag next 0 4");
-        // Row 4 matches, its inner circles make three orange rings for round 2, then the bonus.
+        // Row 4 matches; an orange inner circle joins two orange rings for round 2; then the bonus.
         Assert.Equal(18 + 3 + 15 + 30 + 25, gm.score);
         Assert.True(GameController.instance.tutorialCompleted);
         Assert.Equal(1, PlayerPrefs.GetInt("tutorialCompleted"));
