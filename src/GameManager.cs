@@ -340,7 +340,7 @@ public class GameManager : MonoBehaviour
                     if (GameController.instance.gameMode == GameMode.Classic)
                     {
                         // Check if Chain-related achievements have been unlocked (in Classic Mode)
-                        if (!achievement50KUnlocked) { CheckChainLength(); }
+                        if (!achievementNineChainUnlocked) { CheckChainLength(); }
                         // Check if Clean Slate has been unlocked (in Classic Mode);
                         if (!achievementCleanSlateUnlocked && ringsOnBoard.Count == 0)
                         {
