@@ -6,20 +6,11 @@ using Xunit;
 
 public class EndTests
 {
-    // 24 rings, no colour twice in a row or column; (4, 4) is left for the ring in slot 1.
-    static void Full()
-    {
-        string[] rings = new string[24];
-        for (int i = 0; i < 24; i++) rings[i] = i % 5 + " " + i / 5 + " R" + ((i % 5 + 2 * (i / 5)) % 5 + 1) + "/0";
-        Harness.Board(rings);
-        Harness.Next("R3/0");
-    }
-
     // A Classic game at the given score ends on a full board, the free unlock used.
     static GameManager Over(int score)
     {
         GameManager gm = Harness.Play();
-        Full();
+        Harness.FullBoard();
         gm.giftBoxController.giftUnlockIsFree = false;
         gm.score = score;
         Session.Run("drag next 4 4");
@@ -94,7 +85,7 @@ public class EndTests
         Session.Run("press PlayClassic");
         Session.Run("drag next 2 1");
         Session.Run("drag next 0 4");
-        Full();
+        Harness.FullBoard();
         GameManager.instance.giftBoxController.giftUnlockIsFree = false;
         Session.Run("drag next 4 4");
         Session.Run("wait 1");
@@ -167,7 +158,7 @@ public class EndTests
     {
         GameManager gm = Harness.Play();
         GiftBoxController box = gm.giftBoxController;
-        Full();
+        Harness.FullBoard();
         Session.Run("drag next 4 4");
         Assert.True(box.tutorHand.activeSelf);
         box.tutorHand.SetActive(false);

@@ -48,6 +48,15 @@ public static class Harness
         Engine.Frame(1f / 60f);
     }
 
+    // 24 rings, no colour twice in a row or column; (4, 4) is left for the ring in slot 1.
+    public static void FullBoard()
+    {
+        string[] rings = new string[24];
+        for (int i = 0; i < 24; i++) rings[i] = i % 5 + " " + i / 5 + " R" + ((i % 5 + 2 * (i / 5)) % 5 + 1) + "/0";
+        Board(rings);
+        Next("R3/0");
+    }
+
     // Gives the ring in slot 1 a type and colours, e.g. "W4/0".
     public static void Next(string ring)
     {

@@ -17,9 +17,7 @@ public class MenuTests
     internal static void FillBoardAndEnd()
     {
         GameManager.instance.giftBoxController.giftUnlockIsFree = false;
-        string[] rings = Enumerable.Range(0, 24).Select(i => i % 5 + " " + i / 5 + " R" + ((i % 5 + 2 * (i / 5)) % 5 + 1) + "/0").ToArray();
-        Harness.Board(rings);
-        Harness.Next("R3/0");
+        Harness.FullBoard();
         Run("drag next 4 4", "wait 1");
     }
 
