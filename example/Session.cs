@@ -165,6 +165,13 @@ public static class Session
                 for (int x = 0; x < gm.gridWidth; x++) row += " " + Ring(gm.ringsOnBoard2D[x, y]).PadRight(4);
                 s.Append('\n').Append(row.TrimEnd());
             }
+        if (gm.popupGameOver.activeInHierarchy)
+        {
+            DisplayScore d = gm.popupGameOver.GetComponent<DisplayScore>();
+            s.Append("\ngame over: score ").Append(d.currentScoreValue.text).Append("  coins ").Append(d.currentCoinsValue.text)
+                .Append("  ").Append(gm.popupGameOver.GetComponent<MessageManager>().messageText.text)
+                .Append(d.highScoreBadge.activeSelf ? "  high score" : "").Append(d.watchBestMatchButton.activeSelf ? "  watch best chain" : "");
+        }
         s.Append("\nnext:");
         for (int i = 1; i < 4; i++) s.Append(' ').Append(gm.nextRing[i] == null ? "-" : Ring(gm.nextRing[i].GetComponent<RingObjectController>()));
         return s.ToString();
