@@ -14,10 +14,13 @@ public static class Harness
     public static void Start(params string[] args)
     {
         if (Directory.Exists(Data)) Directory.Delete(Data, true);
-        string[] all = new string[args.Length + 2];
-        args.CopyTo(all, 0);
-        all[args.Length] = "--data";
-        all[args.Length + 1] = Data;
+        // A fixed seed unless the test gives its own: the same rings on every run.
+        string[] all = new string[args.Length + 4];
+        all[0] = "--seed";
+        all[1] = "1";
+        args.CopyTo(all, 2);
+        all[args.Length + 2] = "--data";
+        all[args.Length + 3] = Data;
         Session.Start(all);
     }
 
