@@ -40,7 +40,7 @@ public class EasyTouch : MonoBehaviour
     {
         Vector2 p = Camera.main.ScreenToWorldPoint(screen);
         return FindObjectsOfType<Collider2D>()
-            .Where(c => c.enabled && c.gameObject.activeInHierarchy && c.OverlapPoint(p))
+            .Where(c => c.enabled && c.OverlapPoint(p))
             .OrderBy(c => c.transform.position.z).Select(c => c.gameObject).FirstOrDefault();
     }
 }
