@@ -65,6 +65,7 @@ public static class Scenes
         sm.efxSource = source("efxSource");
         sm.efxSource2 = source("efxSource2");
         sm.musicSource = source("musicSource");
+        sm.musicSource.clip = new AudioClip { name = "music" };
         sm.matchSoundSource = source("matchSoundSource");
         sm.bonusSoundSource = source("bonusSoundSource");
         Add<GameServicesManager>(Go("GameServicesManager"));

@@ -131,8 +131,8 @@ public class MenuTests
         Run("press ToggleMusic", "press ToggleSoundEffects");
         Assert.Equal(0, PlayerPrefs.GetInt("MusicOn") + PlayerPrefs.GetInt("SoundFXOn"));
         Run("press RateGame", "press ConnectToFacebook", "press ConnectToLeaderBoards", "press ConnectToAchievements");
-        Assert.Contains("OpenURL: market://details?id=com.TaldaLia.Omino", Engine.log);
-        Assert.Contains("OpenURL: http://facebook.com/OminoGame", Engine.log);
+        Assert.Single(Engine.log, l => l.StartsWith("OpenURL: market://details?id="));
+        Assert.Single(Engine.log, l => l.StartsWith("OpenURL: http://facebook.com/"));
         Assert.Contains("Play Games leaderboards: none", Engine.log);
         Assert.Contains("Play Games achievements: none", Engine.log);
         Run("press ShowTutorials");

@@ -27,14 +27,23 @@ public class ServiceTests
     [Fact]
     public void SoundRaisesMatchPitchInAChainRandomizesDropsAndReadsSettingsAtStart()
     {
-        Harness.Play();
+        Harness.Start();
         SoundManager sm = SoundManager.instance;
-        Run("wait 2");
+        Assert.True(sm.musicSource.isPlaying);
+        GameController.instance.tutorialCompleted = true;
+        Run("press PlayClassic", "wait 2");
+        Assert.True(sm.musicSource.isPlaying);
         sm.lastPitch = 1.5f;
         DropTwoRoundChain();
         Assert.InRange(sm.efxSource.pitch, 0.9f, 1.1f);
         Assert.InRange(sm.matchSoundSource.pitch, 0.95f, 1.15f);
         Assert.True(sm.matchSoundSource.isPlaying);
+        Harness.FullBoard();
+        GameManager.instance.giftBoxController.giftUnlockIsFree = false;
+        Run("drag next 4 4", "wait 1");
+        Assert.False(sm.musicSource.isPlaying);
+        Run("press DoubleCoinsNo");
+        Assert.True(sm.musicSource.isPlaying);
         Run("press ToggleMusic", "press ToggleSoundEffects");
         Session.Start(new[] { "--data", Harness.Data });
         sm = SoundManager.instance;

@@ -34,10 +34,20 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute;
+        public bool playOnAwake = true;
         public float pitch = 1;
+        internal bool woken;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
+
+        // The first time the source is enabled and active, it plays its clip if playOnAwake is on.
+        internal void Wake()
+        {
+            if (woken || Engine.hold > 0 || destroyed || !on || !gameObject.activeInHierarchy) return;
+            woken = true;
+            if (playOnAwake && clip != null) Play();
+        }
     }
 
     public class Camera : Behaviour

@@ -47,6 +47,7 @@ namespace UnityEngine
             try { build(); }
             finally { hold--; }
             foreach (var b in Behaviours()) Sync(b);
+            foreach (var a in components.OfType<AudioSource>().ToArray()) a.Wake();
             DestroyPending();
         }
 
@@ -115,6 +116,7 @@ namespace UnityEngine
         {
             if (hold > 0 || g.destroyed) return;
             foreach (var b in g.components.OfType<MonoBehaviour>().ToArray()) Sync(b);
+            foreach (var a in g.components.OfType<AudioSource>().ToArray()) a.Wake();
             foreach (var child in g.transform.children.ToArray()) Refresh(child.gameObject);
         }
 

@@ -47,6 +47,7 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                 }
             if (c is MonoBehaviour b) Engine.Sync(b);
+            else if (c is AudioSource a) a.Wake();
             return c;
         }
 
@@ -100,6 +101,7 @@ namespace UnityEngine
                 if (on == value) return;
                 on = value;
                 if (this is MonoBehaviour b) Engine.Sync(b);
+                else if (this is AudioSource a) a.Wake();
             }
         }
     }
