@@ -44,7 +44,7 @@ namespace UnityEngine
         // The first time the source is enabled and active, it plays its clip if playOnAwake is on.
         internal void Wake()
         {
-            if (woken || Engine.hold > 0 || destroyed || !on || !gameObject.activeInHierarchy) return;
+            if (woken || !on || !gameObject.activeInHierarchy) return;
             woken = true;
             if (playOnAwake && clip != null) Play();
         }

@@ -46,8 +46,7 @@ namespace UnityEngine
             hold++;
             try { build(); }
             finally { hold--; }
-            foreach (var b in Behaviours()) Sync(b);
-            foreach (var a in components.OfType<AudioSource>().ToArray()) a.Wake();
+            foreach (var b in components.OfType<Behaviour>().ToArray()) Sync(b);
             DestroyPending();
         }
 
@@ -115,14 +114,15 @@ namespace UnityEngine
         internal static void Refresh(GameObject g)
         {
             if (hold > 0 || g.destroyed) return;
-            foreach (var b in g.components.OfType<MonoBehaviour>().ToArray()) Sync(b);
-            foreach (var a in g.components.OfType<AudioSource>().ToArray()) a.Wake();
+            foreach (var b in g.components.OfType<Behaviour>().ToArray()) Sync(b);
             foreach (var child in g.transform.children.ToArray()) Refresh(child.gameObject);
         }
 
-        internal static void Sync(MonoBehaviour b)
+        internal static void Sync(Behaviour behaviour)
         {
-            if (hold > 0 || b.destroyed) return;
+            if (hold > 0 || behaviour.destroyed) return;
+            if (behaviour is AudioSource a) a.Wake();
+            if (behaviour is not MonoBehaviour b) return;
             if (!b.awoken && b.gameObject.activeInHierarchy) { b.awoken = true; Send(b, "Awake"); }
             bool active = b.gameObject.activeInHierarchy;
             if (!active) foreach (var c in routines) if (ReferenceEquals(c.owner, b)) c.stopped = true;

@@ -46,8 +46,7 @@ namespace UnityEngine
                     if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                 }
-            if (c is MonoBehaviour b) Engine.Sync(b);
-            else if (c is AudioSource a) a.Wake();
+            if (c is Behaviour b) Engine.Sync(b);
             return c;
         }
 
@@ -100,8 +99,7 @@ namespace UnityEngine
             {
                 if (on == value) return;
                 on = value;
-                if (this is MonoBehaviour b) Engine.Sync(b);
-                else if (this is AudioSource a) a.Wake();
+                Engine.Sync(this);
             }
         }
     }
