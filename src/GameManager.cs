@@ -1190,19 +1190,8 @@ public class GameManager : MonoBehaviour
         {
             // A new all-time record also becomes the session best, so both records and both saved
             // setups are written together.
-            if (chainLength > allTimeBestMatchCount)
-            {
-                allTimeBestMatchCount = chainLength;
-                allTimeBestMatchChainScore = score - scoreBeforeMatch;
-                bestMatchCount = allTimeBestMatchCount;
-                bestMatchChainScore = allTimeBestMatchChainScore;
-                bestMatchSetup.matchChainScore = allTimeBestMatchChainScore;
-                WriteBestMatchSetup();
-                SaveLoadManager.SetPlayerInfo();
-                SaveLoadManager.SaveAllTimeBestMatchSetup();
-                SaveLoadManager.SaveBestMatchSetup();
-            }
-            else if (chainLength == allTimeBestMatchCount && score - scoreBeforeMatch > allTimeBestMatchChainScore)
+            if (chainLength > allTimeBestMatchCount
+                || chainLength == allTimeBestMatchCount && score - scoreBeforeMatch > allTimeBestMatchChainScore)
             {
                 allTimeBestMatchCount = chainLength;
                 allTimeBestMatchChainScore = score - scoreBeforeMatch;
