@@ -86,7 +86,7 @@ public class DisplayScore : MonoBehaviour
       break;
       
       case 3:
-        coinCountContainer.transform.localPosition = new Vector3(0, 0, 0);
+        coinCountContainer.transform.localPosition = new Vector3(0, 0, -0.5f);
       break;
       
       case 4:

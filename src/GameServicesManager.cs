@@ -125,6 +125,8 @@ public class GameServicesManager : MonoBehaviour
         else
         {
             Debug.Log("Sign-in failed...");          
+            showAchievements = false;
+            showLeaderboards = false;
         }
     }
 

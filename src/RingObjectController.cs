@@ -402,7 +402,7 @@ public class RingObjectController : MonoBehaviour {
 			n.RemoveNeighbor (this);
 		}
 		GameManager.instance.ringsOnBoard.Remove (this);
-		if (type == RingType.Stone) {
+		if (type == RingType.Stone || type == RingType.CrackedStone) {
 			GameManager.instance.stonesOnBoard.Remove (this);
 		}
 		int tempX = xCoord;

@@ -56,6 +56,7 @@ public class SoundManager : MonoBehaviour
     //standart function for one-time plays
     public void PlaySingle(AudioClip clip)
     {
+        efxSource.pitch = 1f;
         efxSource.clip = clip;
         efxSource.Play();
     }

@@ -105,10 +105,13 @@ public class PlayTests
         Harness.Next("R5/0");
         Session.Run("drag next 2 0");
         Assert.Equal(RingType.CrackedStone, At(1, 1).type);
-        Harness.Board("0 1 R2/0", "1 1 C0/0", "0 2 R2/0");
-        Harness.Next("R2/0");
-        Session.Run("drag next 0 3");
+        for (int y = 1; y < 4; y++)
+        {
+            Harness.Next("R2/0");
+            Session.Run("drag next 0 " + y);
+        }
         Assert.Empty(gm.ringsOnBoard);
+        Assert.Empty(gm.stonesOnBoard);
     }
 
     [Fact]
