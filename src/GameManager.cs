@@ -529,7 +529,7 @@ public class GameManager : MonoBehaviour
                 // origin of -2.2 centres the board on zero.
                 float posX = originPosition.x + j + (spaceBetweenRows * j);
                 float posY = originPosition.y + i + (spaceBetweenColumns * i);
-                gridCell = Instantiate(gridPrefab, new Vector3(posX, posY, 0), Quaternion.identity) as GameObject;
+                gridCell = Instantiate(gridPrefab, new Vector3(posX, posY, 0), Quaternion.identity);
                 gridCell.name = "Grid_" + j + "_" + i;
                 gridCell.transform.parent = grid;
                 GridManager gM = gridCell.GetComponent<GridManager>();
@@ -735,8 +735,8 @@ public class GameManager : MonoBehaviour
         GridManager gridToSet = grids2D[xPos, yPos];
         Vector3 ringPosition = gridToSet.transform.position;
         // The same 1.5 aspect split as in Start picks the prefab.
-        if (deviceAspectRatio < 1.5) { ringObject = Instantiate(ringPrefabHD, ringPosition, Quaternion.identity) as GameObject; }
-        else { ringObject = Instantiate(ringPrefab, ringPosition, Quaternion.identity) as GameObject; }
+        if (deviceAspectRatio < 1.5) { ringObject = Instantiate(ringPrefabHD, ringPosition, Quaternion.identity); }
+        else { ringObject = Instantiate(ringPrefab, ringPosition, Quaternion.identity); }
         ringObject.transform.position = ringPosition;
         ringObject.transform.parent = gridToSet.transform;
         // Placed just in front of the cell in local space, so the ring draws over its grid cell.
@@ -889,8 +889,8 @@ public class GameManager : MonoBehaviour
     // Called by: (1) GameManager.Update, (2) GameManager.LoadNewBoard() and GameManager.LoadSavedBoard()
     public void InstantiateNextRing(int indexNo, int innerCircleColorIndex, int outerRingColorIndex, RingType ringType)
     {
-        if (deviceAspectRatio < 1.5) { ringObject = Instantiate(ringPrefabHD, Vector3.zero, Quaternion.identity) as GameObject; }
-        else { ringObject = Instantiate(ringPrefab, Vector3.zero, Quaternion.identity) as GameObject; }
+        if (deviceAspectRatio < 1.5) { ringObject = Instantiate(ringPrefabHD, Vector3.zero, Quaternion.identity); }
+        else { ringObject = Instantiate(ringPrefab, Vector3.zero, Quaternion.identity); }
         ringObject.name = "NextRing_" + indexNo;
         // Slots 1–3 are used and index 0 is left unused. Slot 1 is the draggable, full-size ring;
         // slots 2 and 3 are shown at half size.

@@ -153,7 +153,7 @@ public class GiftBoxController : MonoBehaviour {
         }
         
 		Vector3 spawnPosition = transform.position;        
-        gift = Instantiate (giftPrefab, spawnPosition, Quaternion.identity) as GameObject;
+        gift = Instantiate (giftPrefab, spawnPosition, Quaternion.identity);
         gift.transform.parent = transform;
 		gift.transform.localPosition = new Vector3(0f,0f,-1.5f);
 		gift.SetActive (false);

@@ -36,7 +36,7 @@ public class ObjectPooler : MonoBehaviour {
         {
             PoolObject = new PoolObject();
 
-            tempObject = Instantiate(obj, Vector3.zero, Quaternion.identity) as GameObject;
+            tempObject = Instantiate(obj, Vector3.zero, Quaternion.identity);
 
             PoolObject.gObj = tempObject;
             PoolObject.objController = tempObject.GetComponent<RingObjectController > ();
@@ -76,13 +76,13 @@ public class ObjectPooler : MonoBehaviour {
         {
             GameObject tempObject;
 
-            if (GameController.instance.deviceAspectRatio < (1.5))
+            if (GameController.instance.deviceAspectRatio < 1.5)
                 tempObject = objectToPool_HD;
             else
                 tempObject = objectToPool;
 
             PoolObject po = new PoolObject ();
-            GameObject temp = Instantiate(tempObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject temp = Instantiate(tempObject, Vector3.zero, Quaternion.identity);
             po.gObj = temp;
             po.objController = temp.GetComponent<RingObjectController> ();
             po.gObj.SetActive(true);
