@@ -186,9 +186,7 @@ public class GameController : MonoBehaviour
     float height = orthoCameraSize * 2;
     float width = height * Screen.width / Screen.height;
 
-    Vector2 size = new Vector2(width, height);
-
-    return size;
+    return new Vector2(width, height);
   }
 
   public static float DeviceDiagonalSizeInInches()
@@ -197,16 +195,12 @@ public class GameController : MonoBehaviour
     // 4.57 inches, a 5.25-inch diagonal.
     float screenWidth = Screen.width / Screen.dpi;
     float screenHeight = Screen.height / Screen.dpi;
-    float diagonalInches = Mathf.Sqrt(Mathf.Pow(screenWidth, 2) + Mathf.Pow(screenHeight, 2));
-
-    return diagonalInches;
+    return Mathf.Sqrt(Mathf.Pow(screenWidth, 2) + Mathf.Pow(screenHeight, 2));
   }
 
   public static double DeviceAspectRatio()
   {
-    double deviceAspectRatio = (double)Screen.height / Screen.width;
-
-    return deviceAspectRatio;
+    return (double)Screen.height / Screen.width;
   }
 
   public void CheckPlayerPrefs()

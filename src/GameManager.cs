@@ -304,8 +304,7 @@ public class GameManager : MonoBehaviour
                 // one when flood filling.
                 for (int n = 0; n < droppedRingObject.neighbors.Count; n++)
                 {
-                    RingObjectController neighbor = droppedRingObject.neighbors[n];
-                    neighbor.AddNeighbor(droppedRingObject);
+                    droppedRingObject.neighbors[n].AddNeighbor(droppedRingObject);
                 }
                 if (exitingTutorial)
                 {
@@ -789,16 +788,14 @@ public class GameManager : MonoBehaviour
     // Purpose: To return a color for the outer ring at random
     public int OuterRingRandomColorIndex()
     {
-        int randomIndex = Random.Range(1, colorArray.Length); // Random.Range max value is exclusive
-        return randomIndex;
+        return Random.Range(1, colorArray.Length); // Random.Range max value is exclusive
     }
 
     // Method: InnerCircleRandomColorIndex()
     // Purpose: To return a color for the inner circle at random. Resulting color CAN be the same as the outer ring color.
     public int InnerCircleRandomColorIndex()
     {
-        int randomIndex = Random.Range(0, colorArray.Length); // Random.Range max value is exclusive
-        return randomIndex;
+        return Random.Range(0, colorArray.Length); // Random.Range max value is exclusive
     }
 
     public RingType DetermineRingType(int score, int highScore, int highScoreThreshold)
@@ -935,8 +932,7 @@ public class GameManager : MonoBehaviour
         // slot 2, and a fresh ring is created in slot 3. The ring that was in slot 1 has already
         // been dropped on the board.
         nextRing[1] = nextRing[2];
-        Drag drag = nextRing[1].GetComponent<Drag>();
-        drag.enabled = true;
+        nextRing[1].GetComponent<Drag>().enabled = true;
         nextRing[1].transform.parent = nextRingTransform[1];
         StartCoroutine(ShowNextRing(nextRing[1], scaleFactor * Vector3.one, 0.1f));
         StartCoroutine(MoveNextRing(nextRing[1], nextRingTransform[1].position, 0.1f));
@@ -1281,8 +1277,7 @@ public class GameManager : MonoBehaviour
         // Worked example: 3 rings in round 1 give (5·3 + 5·0²)·2⁰ = 15. 5 rings in round 2 give
         // (5·5 + 5·2²)·2¹ = 90. The round factor doubles with each chained round, so long chains
         // grow fast.
-        int increment = ((matchMultiplier * matchCount) + (bonusMultiplier * (int)Mathf.Pow((matchCount - minMatch), 2))) * (int)Mathf.Pow(roundMultiplier, (matchRound - 1));
-        return increment;
+        return ((matchMultiplier * matchCount) + (bonusMultiplier * (int)Mathf.Pow((matchCount - minMatch), 2))) * (int)Mathf.Pow(roundMultiplier, (matchRound - 1));
     }
 
     public int FindMatchCount()
@@ -1487,8 +1482,7 @@ public class GameManager : MonoBehaviour
             MenuController.instance.currentPopup = "GameOver";
             SoundManager.instance.musicSource.Play();
         }
-        Drag drag = nextRing[1].GetComponent<Drag>();
-        drag.enabled = false;
+        nextRing[1].GetComponent<Drag>().enabled = false;
         TurnOffColliders();
     }
 
@@ -1803,20 +1797,15 @@ public class GameManager : MonoBehaviour
             bestMatchSetup.matchSavedRing[i, 3] = tempMatchSavedRing[i, 3];
         }
         bestMatchSetup.matchSavedUpcomingRing = new int[4, 3];
-        int innerCircleColor; 
-        int outerRingColor;
         for (int i = 1; i < 4; i++)
         {
-            innerCircleColor = tempMatchSavedUpcomingRing[i, 1];
-            outerRingColor = tempMatchSavedUpcomingRing[i, 2];
             bestMatchSetup.matchSavedUpcomingRing[i, 0] = i;
-            bestMatchSetup.matchSavedUpcomingRing[i, 1] = innerCircleColor;
-            bestMatchSetup.matchSavedUpcomingRing[i, 2] = outerRingColor;
+            bestMatchSetup.matchSavedUpcomingRing[i, 1] = tempMatchSavedUpcomingRing[i, 1];
+            bestMatchSetup.matchSavedUpcomingRing[i, 2] = tempMatchSavedUpcomingRing[i, 2];
         }
         for (int i = 0; i < 4; i++)
         {
-            innerCircleColor = tempMatchDroppedRing[i];
-            bestMatchSetup.matchDroppedRing[i] = innerCircleColor;
+            bestMatchSetup.matchDroppedRing[i] = tempMatchDroppedRing[i];
         }
     }
 

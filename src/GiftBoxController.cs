@@ -152,8 +152,7 @@ public class GiftBoxController : MonoBehaviour {
             giftPrefab = giftPrefabs[giftIndex];
         }
         
-		Vector3 spawnPosition = transform.position;        
-        gift = Instantiate (giftPrefab, spawnPosition, Quaternion.identity);
+        gift = Instantiate (giftPrefab, transform.position, Quaternion.identity);
         gift.transform.parent = transform;
 		gift.transform.localPosition = new Vector3(0f,0f,-1.5f);
 		gift.SetActive (false);

@@ -62,7 +62,6 @@ public class MessageManager : MonoBehaviour {
     /// </summary>
     public string PickRandomMessage(string[] messageList)
     {
-        int tempIndex = Random.Range(0, messageList.Length);
-        return messageList[tempIndex];
+        return messageList[Random.Range(0, messageList.Length)];
     }
 }

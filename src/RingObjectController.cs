@@ -115,8 +115,7 @@ public class RingObjectController : MonoBehaviour {
 			}
 			if (highlightedCell != gridCellToDrop) {
 				TurnOffHighlightedCell ();
-				GridManager _gM = gridCellToDrop.GetComponent<GridManager> ();
-				highlighter = _gM.highlighter;
+				highlighter = gridCellToDrop.GetComponent<GridManager> ().highlighter;
 				highlighter.SetActive (true);
 				highlightedCell = gridCellToDrop;
 			}
@@ -385,11 +384,9 @@ public class RingObjectController : MonoBehaviour {
 	}
 
 	public void UpdateRing () {
-		// The inner colour is copied before innerCircleColor is cleared to 0, which would
-		// otherwise be lost.
-		int tempInt = innerCircleColor;
-		outerRingRend.color = GameManager.instance.colorArray [tempInt];
-		outerRingColor = tempInt;
+		// The inner colour moves to the outer ring before innerCircleColor is cleared to 0.
+		outerRingRend.color = GameManager.instance.colorArray [innerCircleColor];
+		outerRingColor = innerCircleColor;
 		innerCircleRend.color = GameManager.instance.colorArray [0];
 		innerCircleColor = 0;
 	}
@@ -398,19 +395,15 @@ public class RingObjectController : MonoBehaviour {
 		// Every neighbour drops its link to this piece first, so no neighbour list keeps a piece
 		// that is about to be destroyed.
 		for (int i = 0; i < neighbors.Count; i++) {
-			RingObjectController n = neighbors [i];
-			n.RemoveNeighbor (this);
+			neighbors [i].RemoveNeighbor (this);
 		}
 		GameManager.instance.ringsOnBoard.Remove (this);
 		if (type == RingType.Stone || type == RingType.CrackedStone) {
 			GameManager.instance.stonesOnBoard.Remove (this);
 		}
-		int tempX = xCoord;
-		int tempY = yCoord;
-
 		// The board slot is cleared and the cell collider re-enabled so the cell can accept a new
 		// drop.
-		GameManager.instance.ringsOnBoard2D [tempX, tempY] = null;
+		GameManager.instance.ringsOnBoard2D [xCoord, yCoord] = null;
 		gM.ringWithin = null;
 		gM.collider.enabled = true;
 	}

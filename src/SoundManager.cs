@@ -78,8 +78,7 @@ public class SoundManager : MonoBehaviour
     //plays a sound fx with a random pitch to make the game more lively.
     public void PlayRandomized(AudioClip clip)
     {
-        float randomPitch = Random.Range(lowPitchRange, highPitchRange);
-        efxSource.pitch = randomPitch;
+        efxSource.pitch = Random.Range(lowPitchRange, highPitchRange);
         efxSource.clip = clip;
         efxSource.Play();
     }
