@@ -12,7 +12,7 @@ public class GameController : MonoBehaviour
     public bool tutorialArcadeCompleted;
     public bool gameIsNew = true;
     public bool firstGame = true;
-    private float tempTime;
+    private float previousBackButtonPressTime;
     private float lastBackButtonPressTime;
     private int baseTabletHeight = 1280;
     public Vector2 worldSize;
@@ -67,12 +67,12 @@ public class GameController : MonoBehaviour
             {
                 // GetKey is true on every frame the key is held, and the time is refreshed each
                 // frame, so holding the button acts only once.
-                tempTime = lastBackButtonPressTime;
+                previousBackButtonPressTime = lastBackButtonPressTime;
         
                 lastBackButtonPressTime = Time.time;
         
                  // Ignore repeated presses within half a second.
-                if (lastBackButtonPressTime - tempTime < 0.5f) 
+                if (lastBackButtonPressTime - previousBackButtonPressTime < 0.5f) 
                 {
                     return;
                 }

@@ -558,40 +558,40 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        List<Vector2> tempCellList = new List<Vector2>();
+        List<Vector2> neighborCellList = new List<Vector2>();
         List<Vector2> gridFilledCellList = new List<Vector2>();
-        Vector2 tempCell;
+        Vector2 filledCell;
         for (int i = 0; i < numberOfFilledInCells; i++)
         {
             int randomCellIndex = Random.Range(0, gridEmptyCellList.Count);
-            tempCell = gridEmptyCellList[randomCellIndex];
-            int tempCellXCoord = (int)tempCell.x;
-            int tempCellYCoord = (int)tempCell.y;
-            gridFilledCellList.Add(tempCell);
-            gridEmptyCellList.Remove(tempCell);
-            tempCellList.Clear();
-            if (tempCellXCoord - 1 >= 0)
+            filledCell = gridEmptyCellList[randomCellIndex];
+            int filledCellX = (int)filledCell.x;
+            int filledCellY = (int)filledCell.y;
+            gridFilledCellList.Add(filledCell);
+            gridEmptyCellList.Remove(filledCell);
+            neighborCellList.Clear();
+            if (filledCellX - 1 >= 0)
             {
-                tempCellList.Add(new Vector2(tempCellXCoord - 1, tempCellYCoord));
+                neighborCellList.Add(new Vector2(filledCellX - 1, filledCellY));
             }
-            if (tempCellXCoord + 1 < gridWidth)
+            if (filledCellX + 1 < gridWidth)
             {
-                tempCellList.Add(new Vector2(tempCellXCoord + 1, tempCellYCoord));
+                neighborCellList.Add(new Vector2(filledCellX + 1, filledCellY));
             }
-            if (tempCellYCoord - 1 >= 0)
+            if (filledCellY - 1 >= 0)
             {
-                tempCellList.Add(new Vector2(tempCellXCoord, tempCellYCoord - 1));
+                neighborCellList.Add(new Vector2(filledCellX, filledCellY - 1));
             }
-            if (tempCellYCoord + 1 < gridHeigth)
+            if (filledCellY + 1 < gridHeigth)
             {
-                tempCellList.Add(new Vector2(tempCellXCoord, tempCellYCoord + 1));
+                neighborCellList.Add(new Vector2(filledCellX, filledCellY + 1));
             }
 
-            for (int j = 0; j < tempCellList.Count; j++)
+            for (int j = 0; j < neighborCellList.Count; j++)
             {
-                if (gridEmptyCellList.Contains(tempCellList[j]))
+                if (gridEmptyCellList.Contains(neighborCellList[j]))
                 {
-                    gridEmptyCellList.Remove(tempCellList[j]);
+                    gridEmptyCellList.Remove(neighborCellList[j]);
                 }
             }
         }
@@ -646,9 +646,9 @@ public class GameManager : MonoBehaviour
             if (innerCircleIsOwnColor)
             {
                 // initialControlledColorPairs is a 2-dimensional array. The second Random.Range statement chooses a row, and 2 columns within that row store the innerCircleColorIndex and outerRingColorIndex
-                int rowCount = Random.Range(0, numberInitialPairs); // Random.Range max value is exclusive
-                outerRingColorIndex = initialControlledColorPairs[rowCount, 0];
-                innerCircleColorIndex = initialControlledColorPairs[rowCount, 1];
+                int rowIndex = Random.Range(0, numberInitialPairs); // Random.Range max value is exclusive
+                outerRingColorIndex = initialControlledColorPairs[rowIndex, 0];
+                innerCircleColorIndex = initialControlledColorPairs[rowIndex, 1];
             }
             else // empty
             {
@@ -660,9 +660,9 @@ public class GameManager : MonoBehaviour
         {
             if (innerCircleIsOwnColor)
             {
-                int rowCount = Random.Range(0, numberPairs); // Random.Range max value is exclusive
-                outerRingColorIndex = controlledColorPairs[rowCount, 0];
-                innerCircleColorIndex = controlledColorPairs[rowCount, 1];
+                int rowIndex = Random.Range(0, numberPairs); // Random.Range max value is exclusive
+                outerRingColorIndex = controlledColorPairs[rowIndex, 0];
+                innerCircleColorIndex = controlledColorPairs[rowIndex, 1];
             }
             else // empty
             {
@@ -674,9 +674,9 @@ public class GameManager : MonoBehaviour
         {
             if (innerCircleIsOwnColor)
             {
-                int rowCount = Random.Range(0, numberLastPairs); // Random.Range max value is exclusive
-                outerRingColorIndex = lastControlledColorPairs[rowCount, 0];
-                innerCircleColorIndex = lastControlledColorPairs[rowCount, 1];
+                int rowIndex = Random.Range(0, numberLastPairs); // Random.Range max value is exclusive
+                outerRingColorIndex = lastControlledColorPairs[rowIndex, 0];
+                innerCircleColorIndex = lastControlledColorPairs[rowIndex, 1];
             }
             else // empty
             {
@@ -1654,9 +1654,9 @@ public class GameManager : MonoBehaviour
     public void TurnOffColliders()
     {
         for (int i = 0; i < collidersToTurnoff.Length - 1; i++) { collidersToTurnoff[i].enabled = false; }
-        CircleCollider2D colliderToTurnOn = upcomingRing.GetComponentInChildren<CircleCollider2D>();
-        collidersToTurnoff[3] = colliderToTurnOn;
-        if (colliderToTurnOn != null) { colliderToTurnOn.enabled = false; }
+        CircleCollider2D colliderToTurnOff = upcomingRing.GetComponentInChildren<CircleCollider2D>();
+        collidersToTurnoff[3] = colliderToTurnOff;
+        if (colliderToTurnOff != null) { colliderToTurnOff.enabled = false; }
     }
 
     // Method: SetupTutorialColliders()

@@ -191,30 +191,30 @@ public class GiftBoxController : MonoBehaviour {
 
     private void DetermineUnlockGiftPricePosition()
     {
-        int size;
+        int digits;
         int price = GameManager.instance.unlockGiftPrice;
         if (price < 1000)
         {
-            size = 3;
+            digits = 3;
         }
         else if (price >= 1000 && price < 10000)
         {
-            size = 4;
+            digits = 4;
         }
         else if (price >= 10000 && price < 100000)
         {
-            size = 5;
+            digits = 5;
         }
         else if (price >= 100000 && price < 1000000)
         {
-            size = 6;
+            digits = 6;
         }
         else
         {
-            size = 7;
+            digits = 7;
         }
 
-        switch (size)
+        switch (digits)
         {
             case 3:
                 unlockPrice.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -94,14 +94,14 @@ public class MenuController : MonoBehaviour
         // acted on.
         if (PlayerPrefs.HasKey ("MusicOn"))
         {
-            int temp = PlayerPrefs.GetInt ("MusicOn");
+            int musicOn = PlayerPrefs.GetInt ("MusicOn");
 
-            if (temp == 1)
+            if (musicOn == 1)
             {
                 SetSettingsMusicButton (true);
                 SetPauseMusicButton (true);
             }
-            else if (temp == 0)
+            else if (musicOn == 0)
             {
                 SetSettingsMusicButton (false);
                 SetPauseMusicButton (false);
@@ -110,14 +110,14 @@ public class MenuController : MonoBehaviour
 
         if (PlayerPrefs.HasKey ("SoundFXOn"))
         {
-            int temp = PlayerPrefs.GetInt ("SoundFXOn");
+            int soundFXOn = PlayerPrefs.GetInt ("SoundFXOn");
 
-            if (temp == 1)
+            if (soundFXOn == 1)
             {
                 SetSettingsSoundFXButton (true);
                 SetPauseSoundFXButton (true);
             }
-            else if (temp == 0)
+            else if (soundFXOn == 0)
             {
                 SetSettingsSoundFXButton (false);
                 SetPauseSoundFXButton (false);
@@ -900,9 +900,9 @@ public class MenuController : MonoBehaviour
     {
         if (PlayerPrefs.HasKey ("SoundFXOn"))
         {
-            int temp = PlayerPrefs.GetInt ("SoundFXOn");
+            int soundFXOn = PlayerPrefs.GetInt ("SoundFXOn");
 
-            if (temp == 1)
+            if (soundFXOn == 1)
             {
                 PlayerPrefs.SetInt ("SoundFXOn", 0);
 
@@ -914,7 +914,7 @@ public class MenuController : MonoBehaviour
                 SetSettingsSoundFXButton (false);
                 SetPauseSoundFXButton (false);
             }
-            else if (temp == 0)
+            else if (soundFXOn == 0)
             {
                 PlayerPrefs.SetInt ("SoundFXOn", 1);
 
@@ -935,9 +935,9 @@ public class MenuController : MonoBehaviour
     {
         if (PlayerPrefs.HasKey ("MusicOn"))
         {
-            int temp = PlayerPrefs.GetInt ("MusicOn");
+            int musicOn = PlayerPrefs.GetInt ("MusicOn");
 
-            if (temp == 1)
+            if (musicOn == 1)
             {
                 PlayerPrefs.SetInt ("MusicOn", 0);
                 SoundManager.instance.musicSource.mute = true;
@@ -945,7 +945,7 @@ public class MenuController : MonoBehaviour
                 SetSettingsMusicButton (false);
                 SetPauseMusicButton (false);
             }
-            else if (temp == 0)
+            else if (musicOn == 0)
             {
                 PlayerPrefs.SetInt ("MusicOn", 1);
                 SoundManager.instance.musicSource.mute = false;

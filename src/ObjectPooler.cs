@@ -28,20 +28,20 @@ public class ObjectPooler : MonoBehaviour {
     {
         pooledObjects = new List<PoolObject>();
 
-        PoolObject PoolObject;
+        PoolObject poolObject;
 
-        GameObject tempObject;
+        GameObject pooledObject;
 
         for (int i = 0; i < amountToPool; i++)
         {
-            PoolObject = new PoolObject();
+            poolObject = new PoolObject();
 
-            tempObject = Instantiate(obj, Vector3.zero, Quaternion.identity);
+            pooledObject = Instantiate(obj, Vector3.zero, Quaternion.identity);
 
-            PoolObject.gObj = tempObject;
-            PoolObject.objController = tempObject.GetComponent<RingObjectController > ();
-            PoolObject.gObj.SetActive(false);
-            pooledObjects.Add(PoolObject);
+            poolObject.gObj = pooledObject;
+            poolObject.objController = pooledObject.GetComponent<RingObjectController > ();
+            poolObject.gObj.SetActive(false);
+            pooledObjects.Add(poolObject);
         }
     }
 
@@ -74,17 +74,17 @@ public class ObjectPooler : MonoBehaviour {
         // and others use the standard one. Returns null when growing is turned off.
         if (shouldExpand)
         {
-            GameObject tempObject;
+            GameObject prefab;
 
             if (GameController.instance.deviceAspectRatio < 1.5)
-                tempObject = objectToPool_HD;
+                prefab = objectToPool_HD;
             else
-                tempObject = objectToPool;
+                prefab = objectToPool;
 
             PoolObject po = new PoolObject ();
-            GameObject temp = Instantiate(tempObject, Vector3.zero, Quaternion.identity);
-            po.gObj = temp;
-            po.objController = temp.GetComponent<RingObjectController> ();
+            GameObject pooledObject = Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            po.gObj = pooledObject;
+            po.objController = pooledObject.GetComponent<RingObjectController> ();
             po.gObj.SetActive(true);
             pooledObjects.Add(po);
             return po;

@@ -161,9 +161,9 @@ public class RingObjectController : MonoBehaviour {
 			if (gridCellToDrop != transform.parent.gameObject && !GameManager.instance.lookingForMatches) {
 				transform.position = gridCellToDrop.transform.position;
 				transform.parent = gridCellToDrop.transform;
-				Vector3 posTemp = transform.localPosition;
-				posTemp.z = posDepth;
-				transform.localPosition = posTemp;
+				Vector3 localPosition = transform.localPosition;
+				localPosition.z = posDepth;
+				transform.localPosition = localPosition;
 				gM = gridCellToDrop.GetComponent<GridManager> ();
 				xCoord = gM.xCoord;
 				yCoord = gM.yCoord;
@@ -353,10 +353,10 @@ public class RingObjectController : MonoBehaviour {
 
 	public void PlayOuterAnimation () {
 		if (type != RingType.CrackedStone) {
-			Color tempColor = GameManager.instance.colorArray [outerRingColor];
+			Color fxColor = GameManager.instance.colorArray [outerRingColor];
 			// The match particles use the outer colour at 80% opacity.
-			tempColor.a = 0.8f;
-			gM.matchFX.startColor = tempColor;
+			fxColor.a = 0.8f;
+			gM.matchFX.startColor = fxColor;
 			gM.matchFX.Play ();
 			outerRingRend.enabled = false;
 		} else if (type == RingType.CrackedStone) {
