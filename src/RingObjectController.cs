@@ -341,9 +341,9 @@ public class RingObjectController : MonoBehaviour {
 				// A stone takes two matches: the first turns it into a cracked stone, given a
 				// random tilt between -60 and 60 degrees.
 				type = RingType.CrackedStone;
-				ringImage [2].SetActive (false);
-				ringImage [3].SetActive (true);
-				ringImage [3].transform.localEulerAngles = new Vector3 (0, 0, Random.Range (-60, 60));
+				ringImage [(int)RingType.Stone].SetActive (false);
+				ringImage [(int)RingType.CrackedStone].SetActive (true);
+				ringImage [(int)RingType.CrackedStone].transform.localEulerAngles = new Vector3 (0, 0, Random.Range (-60, 60));
 				gM.PlayStoneBreakSound ();
 				gM.breakStoneFX.Play ();
 			}
@@ -369,7 +369,7 @@ public class RingObjectController : MonoBehaviour {
 	void PlayBombAnimation () {
 		gM.bomb.SetActive (true);
 		gM.PlayFuseSound ();
-		ringImage [4].SetActive (false);
+		ringImage [(int)RingType.Bomb].SetActive (false);
 		gM.bombAnimationIsOn = true;
 
 	}
